@@ -13,7 +13,6 @@ namespace AppServer
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class AppServerService : IAppServerWcf
     {
-        internal static string User, Password;
         static readonly Dictionary<string, List<object>> Tables = new Dictionary<string, List<object>>();
         static readonly List<string> TableNames = new List<string>();
         bool loggedIn;
@@ -105,8 +104,9 @@ namespace AppServer
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Call("ProgramLogin", pDataIN);
-            loggedIn = pDataIN.Length > 1 && User.Equals(pDataIN[0]) && Password.Equals(pDataIN[1]);
-            pDataOUT = loggedIn ? new object[] { User } : null;
+            var host = (Host)OperationContext.Current.Host;
+            loggedIn = pDataIN.Length > 1 && host.User.Equals(pDataIN[0]) && host.Password.Equals(pDataIN[1]);
+            pDataOUT = loggedIn ? new object[] { host.User } : null;
             pStError = loggedIn ? "" : "Usuario o clave no válidos";
             return loggedIn ? 0 : 1;
         }
@@ -155,13 +155,25 @@ namespace AppServer
         }
     }
 
+    /// <summary>
+    /// Holds the user and password that this host's sessions log in with.
+    /// </summary>
+    public class Host : ServiceHost
+    {
+        public readonly string User, Password;
+
+        public Host(string user, string password) : base(typeof(AppServerService))
+        {
+            User = user;
+            Password = password;
+        }
+    }
+
     public static class Program
     {
         public static ServiceHost Start(int port, string user, string password)
         {
-            AppServerService.User = user;
-            AppServerService.Password = password;
-            var host = new ServiceHost(typeof(AppServerService));
+            var host = new Host(user, password);
             ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IAppServerWcf),
                 new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/");
             KnownTypesSerializerBehavior.Apply(endpoint.Contract);
