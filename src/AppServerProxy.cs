@@ -58,8 +58,10 @@ namespace AppServerClient
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call replaces the channel without closing the old one; the two values are also
-            // stored for reconnecting.
+            // Each call aborts the old channel and replaces it; the two values are also stored for
+            // reconnecting.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<AppServerClient.ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
         }
 
@@ -89,11 +91,10 @@ namespace AppServerClient
                 object lobjValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return lobjValue == null ? System.DBNull.Value : lobjValue;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object lobjValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return lobjValue == null ? System.DBNull.Value : lobjValue;
+                // The server may already have applied the delta, so it is not sent again.
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             }
             catch (System.Exception e)
             {
@@ -319,13 +320,13 @@ namespace AppServerClient
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception e)
             {
@@ -529,14 +530,10 @@ namespace AppServerClient
                 pDataOUT = le_data_out;
                 return retorno;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();                
-                var le_data_in = (object[])pDataIN;
-                object[] le_data_out;
-                int retorno = com.EjecutarSQL(le_data_in, out le_data_out, out pStError);
-                pDataOUT = le_data_out;
-                return retorno;
+                // The server may already have run the statement, so it is not run again.
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
             }
             catch (System.Exception e)
             {

@@ -214,11 +214,20 @@ public class AppServerProxyTests : IDisposable
         proxy.AS_ApplyUpdates("RESTART", new object[] { "r" }, 0, out count, ref ownerData);
         RestartServer("secreto");
         Assert.Equal(new object[] { "r" }, ReadAll("RESTART"));
-        RestartServer("secreto");
-        Assert.Equal(1, proxy.EjecutarSQL(new object[] { "q" }, out data, out error));
-        RestartServer("secreto");
-        var e = Assert.Throws<COMException>(() => proxy.AS_GetProviderNames());
-        Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+        // Mono reports the lost session as a timeout, after which an update or a statement that the
+        // server may already have run is not sent again.
+        var calls = new Func<object>[] {
+            () => proxy.AS_ApplyUpdates("RESTART", new object[] { "s" }, 0, out count, ref ownerData),
+            () => proxy.EjecutarSQL(new object[] { "q" }, out data, out error),
+            () => proxy.AS_GetProviderNames() };
+        foreach (Func<object> call in calls)
+        {
+            proxy.Set_Appserver("localhost", port.ToString());
+            Login();
+            RestartServer("secreto");
+            var e = Assert.Throws<COMException>(() => call());
+            Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+        }
     }
 
     [Fact]
