@@ -30,8 +30,8 @@ namespace AppServerClient
         object g_data_in;
         object g_data_out;
         String g_Txterror;
-        String g_valueA;
-        String g_valueB;
+        String g_host;
+        String g_port;
 
         /// <summary>
         /// Text sent to COM callers when a timeout or lost connection is not retried.
@@ -47,22 +47,22 @@ namespace AppServerClient
             // Rebuilds the channel from the last address values, then replays the last
             // ProgramLogin input, so ProgramLogin must have run once before any retry can log in
             // again.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A return of 1 counts as a failed login and its error text becomes the COM error; any
             // other value lets the retry go ahead.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String host, String port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Each call aborts the old channel and replaces it; the two values are also stored for
             // reconnecting.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<AppServerClient.ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
+            com = new ServiceWrapper<AppServerClient.ServiceReference.IAppServerWcf>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

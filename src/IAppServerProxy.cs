@@ -13,7 +13,7 @@ namespace AppServerClient
     {
 
         #region "Métodos Propios"
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         /// <summary>
         /// A return of 1 signals failure, with the reason in p_txtError; a transport failure
         /// returns 0.
