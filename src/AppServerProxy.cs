@@ -118,7 +118,7 @@ namespace AppServerClient
             object[] arrArgs;
             // Anything that is not already an array, including the empty string put in place of
             // DBNull, is wrapped as a one-element array, because the contract takes object[].
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
                 arrArgs = (object[])Params;
             else
             {
@@ -174,8 +174,7 @@ namespace AppServerClient
             }
             try
             {
-                object lobjValue = com.AS_DataRequest(ProviderName, arrArgs);
-                return lobjValue;
+                return com.AS_DataRequest(ProviderName, arrArgs);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -184,8 +183,7 @@ namespace AppServerClient
             catch (CommunicationException)
             {
                 InicializaServer();
-                object lobjValue = com.AS_DataRequest(ProviderName, arrArgs);
-                return lobjValue; 
+                return com.AS_DataRequest(ProviderName, arrArgs);
             }
             catch (TimeoutException e)
             {
@@ -306,9 +304,8 @@ namespace AppServerClient
                 // The raw input is stored before the cast, so a later relogin replays it even if
                 // this attempt fails.
                 g_data_in = p_data_in;
-                var le_data_in = (object[])p_data_in;
                 object[] le_data_out;
-                int retorno = com.ProgramLogin(le_data_in, out le_data_out, out p_txtError);
+                int retorno = com.ProgramLogin((object[])p_data_in, out le_data_out, out p_txtError);
                 p_data_out = le_data_out;
                 return retorno;
             }
@@ -429,9 +426,8 @@ namespace AppServerClient
         {
             try
             {
-                var le_arrPrograma = (object[])pArrPrograma;
                 object[] le_data_out;
-                com.BuscarPathProgramaArreglo(le_arrPrograma, pStParams, pStTipUsua, pStCodUsua, out le_data_out);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out le_data_out);
                 pDataOUT = le_data_out;
             }
             catch (System.ServiceModel.FaultException e)
@@ -457,9 +453,7 @@ namespace AppServerClient
         {
             try
             {
-                var le_data_in = (object[])pDataIN;
-                int retorno = com.GenerarRMT(le_data_in);
-                return retorno;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -484,8 +478,7 @@ namespace AppServerClient
         {
             try
             {
-                var le_data_in = (object[])pDataIN;
-                com.AsignaEmpresa(le_data_in);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -510,9 +503,8 @@ namespace AppServerClient
         {
             try
             {
-                var le_data_in = (object[])pDataIN;
                 object[] le_data_out;
-                int retorno = com.EjecutarSQL(le_data_in, out le_data_out, out pStError);                
+                int retorno = com.EjecutarSQL((object[])pDataIN, out le_data_out, out pStError);
                 pDataOUT = le_data_out;
                 return retorno;
             }
@@ -523,10 +515,8 @@ namespace AppServerClient
             catch (CommunicationException)
             {
                 InicializaServer();                
-                // Recasts the input because the earlier local belongs to the try block's scope.
-                var le_data_in = (object[])pDataIN;
                 object[] le_data_out;
-                int retorno = com.EjecutarSQL(le_data_in, out le_data_out, out pStError);
+                int retorno = com.EjecutarSQL((object[])pDataIN, out le_data_out, out pStError);
                 pDataOUT = le_data_out;
                 return retorno;
             }
