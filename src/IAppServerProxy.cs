@@ -15,8 +15,8 @@ namespace AppServerClient
         #region "Métodos Propios"
         void Set_Appserver(string host, string port);
         /// <summary>
-        /// A return of 1 signals failure, with the reason in p_txtError; a transport failure
-        /// returns 0.
+        /// A return of 1 signals failure, with the reason in p_txtError, a lost connection or a
+        /// timeout included.
         /// </summary>
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
